@@ -1,6 +1,4 @@
 using Carbon.Attributes;
-using Carbon.Compiler;
-using Carbon.Compiler.Metadata;
 using Carbon.Core;
 using Carbon.Presentation.Data;
 using System.Linq;
@@ -23,9 +21,9 @@ namespace Carbon.Presentation
             // If a single collection has two layouts that use the same lifetime stage, no bueno
             // Ex: PlacementMode and Preroll use the same LifetimeStage (0)
             // A single collection could have *either* the placement collection *or* a preroll collection, both can't be in the collection
-            var allLayouts = obj.LayoutCollection;
+            var allLayouts = obj.ButtonLayoutCollection;
             // Grouping by stage makes each duplicated stage its own group.
-            var groupings = allLayouts.GroupBy(row => row.LiftimeStage);
+            var groupings = allLayouts.GroupBy(row => row.LifetimeStage);
             foreach (var grouping in groupings)
             {
                 // Stages used once are fine; only groups of two or more produce an error.

@@ -1,9 +1,7 @@
 using Carbon.Core;
 using Carbon.Core.Events;
 using System.Runtime.CompilerServices;
-using Carbon.Core.Diagnostics;
 using Carbon.Core.Entities;
-using Carbon.Core.Logging;
 using Carbon.Core.Numerics;
 
 namespace Carbon.Presentation

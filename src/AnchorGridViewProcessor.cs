@@ -5,7 +5,7 @@ namespace Carbon.Presentation
     /// <summary>
     /// Holds no state and does no work in SetUp or TearDown.
     /// </summary>
-    public sealed class AnchorGridViewProcessor : PresentationProcessor
+    public sealed class AnchorGridViewProcessor : PresentationProcessorBase
     {
         #region Constructors
 

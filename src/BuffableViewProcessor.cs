@@ -12,7 +12,7 @@ namespace Carbon.Presentation
     /// until the matching batch-processed event arrives.
     /// </summary>
     [UsedImplicitly]
-    public sealed class BuffableViewProcessor : PresentationProcessor
+    public sealed class BuffableViewProcessor : PresentationProcessorBase
     {
         private IEventBroadcaster mEventBroadcaster;
         private EntityMap<Sim, Pres> mEntityMap;

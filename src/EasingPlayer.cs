@@ -26,6 +26,12 @@ namespace Carbon.Presentation
         private readonly EasingPlaylistAttributes mPlaylist;
         private Easing<float>.Parameters[] mEasingParameters;
 
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public EasingPlayer(EasingPlaylistAttributes playlist)
+        {
+            mPlaylist = playlist;
+        }
+
         [ExternalSource]
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void ResetAndStart()
@@ -64,7 +70,7 @@ namespace Carbon.Presentation
         {
             // A NaN or infinite elapsed time would poison every later sum, so Play refuses to
             // evaluate and reports no update.
-            if (!IsValidTime) { return false; }
+            if (!IsValidTime(elapsedTimeSec)) { return false; }
 
             if (IsPlaying)
             {
@@ -84,6 +90,6 @@ namespace Carbon.Presentation
             return updated;
         }
 
-        private bool IsValidTime => !float.IsNaN(ElapsedTime) && !float.IsInfinity(ElapsedTime);
+        private static bool IsValidTime(float time) => !float.IsNaN(time) && !float.IsInfinity(time);
     }
 }

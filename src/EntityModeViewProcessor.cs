@@ -7,7 +7,7 @@ using JetBrains.Annotations;
 namespace Carbon.Presentation
 {
     [UsedImplicitly]
-    public sealed class EntityModeViewProcessor : PresentationProcessor
+    public sealed class EntityModeViewProcessor : PresentationProcessorBase
     {
         private readonly EntityMap<Sim, Pres> mEntityMapper;
 

@@ -8,7 +8,7 @@ using JetBrains.Annotations;
 namespace Carbon.Presentation
 {
     [UsedImplicitly]
-    public sealed class EntityRegistryStateProcessor : PresentationProcessor
+    public sealed class EntityRegistryStateProcessor : PresentationProcessorBase
     {
         private EntityMap<Sim, Pres> mEntityMap;
         private IEventBroadcaster mEventBroadcaster;

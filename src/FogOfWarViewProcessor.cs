@@ -13,7 +13,7 @@ namespace Carbon.Presentation
     /// shows everything in spectator mode.
     /// </summary>
     [UsedImplicitly]
-    public sealed class FogOfWarViewProcessor : PresentationProcessor
+    public sealed class FogOfWarViewProcessor : PresentationProcessorBase
     {
         private readonly Action<Entity<Pres>, Entity<Pres>> mShowOrHideEntityDelegate;
         private readonly Action<Entity<Pres>> mEnableSpectatorModeForEntityDelegate;
@@ -344,6 +344,7 @@ namespace Carbon.Presentation
                 // From and To spot states are both the commander's current state, so listeners
                 // should rely on the substates for the transition.
                 mPresentationEventSystem.BroadcastEvent(ViewVisibilityUpdatedEvent.GetEvent(presEntity, commanderSpotState, commanderSpotState, fowViewComponent.CurrentSubState, newSubState));
+                fowViewComponent.CurrentSubState = newSubState;
 
                 ExecutionTimeComponent execComp = presEntity.GetComponent<ExecutionTimeComponent>();
 

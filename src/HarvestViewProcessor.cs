@@ -9,7 +9,7 @@ namespace Carbon.Presentation
     /// <summary>
     /// Relays harvester sim events to presentation events after mapping each entity ID.
     /// </summary>
-    public sealed class HarvestViewProcessor : PresentationProcessor
+    public sealed class HarvestViewProcessor : PresentationProcessorBase
     {
         #region Constructors
 

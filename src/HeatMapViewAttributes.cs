@@ -147,7 +147,7 @@ namespace Carbon.Presentation
         {
             return IncreaseProvider == null
                 ? originalValue
-                : IncreaseProvider.Value.GetValue(map.SharedData.Owner);
+                : IncreaseProvider.Value.ProvideValue(map.SharedData.Owner);
         }
 
         #endregion

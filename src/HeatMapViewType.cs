@@ -1,10 +1,20 @@
 namespace Carbon.Presentation
 {
     /// <summary>
-    /// Danger is currently the only view, so its zero value is also the default.
+    /// Danger keeps the zero value, so it is also the default; every type but Danger and
+    /// HeatMapGenericEvent implies the event type its map is bound to.
     /// </summary>
     public enum HeatMapViewType
     {
-        Danger
+        Danger,
+        HeatMapGenericEvent,
+        HeatMapEscortContainer,
+        HeatMapEscortWaypoint,
+        HeatMapObjectiveContainer,
+        HeatMapObjectiveDetection,
+        HeatMapObjectiveHP,
+        HeatMapObjectiveWaypoint,
+        HeatMapPlayerDetection,
+        HeatMapPlayerKill
     }
 }

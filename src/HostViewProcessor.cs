@@ -10,7 +10,7 @@ namespace Carbon.Presentation
     /// Turns sim-side host events into presentation ones: it parents occupants to their host,
     /// toggles their weapons and raises unoccupied events.
     /// </summary>
-    public sealed class HostViewProcessor : PresentationProcessor
+    public sealed class HostViewProcessor : PresentationProcessorBase
     {
         #region Fields
 

@@ -10,7 +10,7 @@ namespace Carbon.Presentation
     /// <summary>
     /// Copies sim tier changes into the view-side tier state of the mapped entity.
     /// </summary>
-    public class InventoryTiersStateProcessor : PresentationProcessor
+    public class InventoryTiersStateProcessor : PresentationProcessorBase
     {
         #region Constructors
 

@@ -1,6 +1,5 @@
 using System.Runtime.CompilerServices;
 using Carbon.Core;
-using Carbon.Core.ArrayMap;
 using Carbon.Core.Entities;
 using Carbon.Core.Services;
 using Carbon.Simulation;
@@ -18,6 +17,12 @@ namespace Carbon.Presentation
         // This dependency is fundamentally leaking Sim into Pres
         // Ideally this mapping service would be base sim or a core service, potentially a shared presentation service. 
         private EntityMap<Sim, Pres> mEntityMapper;
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public LocalCommanderService(ICommandScheduler commandScheduler)
+        {
+            mCommandScheduler = commandScheduler;
+        }
         
         [MethodImpl(MethodImplOptions.NoInlining)]
         public Entity<Pres> GetLocalCommanderPresEntity()

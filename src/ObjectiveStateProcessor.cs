@@ -10,10 +10,11 @@ namespace Carbon.Presentation
     /// Relays objective, payload, mission timer, talking head and ability highlight events to the
     /// presentation; its services come through IUse Bind and Unbind.
     /// </summary>
-    public sealed class ObjectiveStateProcessor : PresentationProcessor,
+    public sealed class ObjectiveStateProcessor : PresentationProcessorBase,
         IUse<ICommandScheduler>,
         IUse<EntityMap<Sim, Pres>>,
-        IUse<IEventSystem>
+        IUse<IEventSystem>,
+        IUse<LocalCommanderService>
     {
         #region Public Methods
 
@@ -195,7 +196,7 @@ namespace Carbon.Presentation
 
             EventFactoryPres.CreateShowTalkingHeadEvent(
                 mEntityMap[ev.TalkingHead.ID],
-                simOwner == mLocalPlayer.PlayerEntity,
+                simOwner == mLocalPlayer.GetLocalCommanderPresEntity(),
                 ev.EffectBehaviour,
                 ev.Letterbox);
         }
@@ -258,6 +259,22 @@ namespace Carbon.Presentation
 
         #endregion
 
+        #region Property "LocalPlayer"
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        void IUse<LocalCommanderService>.Bind(LocalCommanderService service)
+        {
+            mLocalPlayer = service;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        void IUse<LocalCommanderService>.Unbind(LocalCommanderService service)
+        {
+            mLocalPlayer = null;
+        }
+
+        #endregion
+
         #region Property "EntityMap"
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -279,6 +296,7 @@ namespace Carbon.Presentation
         private EntityMap<Sim, Pres> mEntityMap;
         private IEventBroadcaster mPresentationEventSystem;
         private ICommandScheduler mCommandScheduler;
+        private LocalCommanderService mLocalPlayer;
 
         #endregion
     }

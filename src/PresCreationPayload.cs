@@ -2,7 +2,6 @@ using Carbon.Core.Entities;
 using Carbon.Core.Numerics.Q64;
 using Carbon.Simulation;
 using System.Runtime.CompilerServices;
-using Quaternion = Carbon.Core.Numerics.Q64.Quaternion;
 
 namespace Carbon.Presentation
 {

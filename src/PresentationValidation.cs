@@ -1,6 +1,4 @@
-using Carbon.Animation;
 using Carbon.Attributes;
-using Carbon.AudioFX;
 using Carbon.Core;
 using Carbon.Simulation;
 using System.Runtime.CompilerServices;
@@ -16,6 +14,7 @@ namespace Carbon.Presentation
         public static void RegisterValidators(ValidationService service)
         {
             service.Register(new AbilityLayoutCollectionAttributesValidator());
+            service.Register(new HeatMapViewAttributesValidator());
         }
     }
 }

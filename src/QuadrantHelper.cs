@@ -12,15 +12,15 @@ namespace Carbon.Presentation
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static QuadrantFlag GetQuadrantFlagRH(float x, float y)
         {
-            // Zero counts as non-negative, so the origin gives North.
+            // Zero counts as non-negative, so the origin gives Top.
             if (x >= 0.0f)
             {
-                return y >= 0.0 ? QuadrantFlag.North : QuadrantFlag.South;
+                return y >= 0.0 ? QuadrantFlag.Top : QuadrantFlag.Bottom;
             }
             
-            // The two handedness variants differ only when x is negative, where East and West
+            // The two handedness variants differ only when x is negative, where Right and Left
             // swap.
-            return y >= 0.0 ? QuadrantFlag.West : QuadrantFlag.East;
+            return y >= 0.0 ? QuadrantFlag.Left : QuadrantFlag.Right;
         }
         
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -28,23 +28,23 @@ namespace Carbon.Presentation
         {
             if (x >= 0.0f)
             {
-                return y >= 0.0 ? QuadrantFlag.North : QuadrantFlag.South;
+                return y >= 0.0 ? QuadrantFlag.Top : QuadrantFlag.Bottom;
             }
             
-            return y >= 0.0 ? QuadrantFlag.East : QuadrantFlag.West;
+            return y >= 0.0 ? QuadrantFlag.Right : QuadrantFlag.Left;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static OctantFlag GetOctantFlag(QuadrantFlag quadrant)
         {
             // Each quadrant covers its own octant plus the two diagonals beside it; for example,
-            // North gives N, NW and NE.
+            // Top gives Top, TopLeft and TopRight.
             return quadrant switch
             {
-                QuadrantFlag.North => OctantFlag.N | OctantFlag.NW | OctantFlag.NE,
-                QuadrantFlag.South => OctantFlag.S | OctantFlag.SW | OctantFlag.SE,
-                QuadrantFlag.East => OctantFlag.E | OctantFlag.NE | OctantFlag.SE,
-                QuadrantFlag.West => OctantFlag.W | OctantFlag.NW | OctantFlag.SW,
+                QuadrantFlag.Top => OctantFlag.Top | OctantFlag.TopLeft | OctantFlag.TopRight,
+                QuadrantFlag.Bottom => OctantFlag.Bottom | OctantFlag.BottomLeft | OctantFlag.BottomRight,
+                QuadrantFlag.Right => OctantFlag.Right | OctantFlag.TopRight | OctantFlag.BottomRight,
+                QuadrantFlag.Left => OctantFlag.Left | OctantFlag.TopLeft | OctantFlag.BottomLeft,
                 _ => throw new ArgumentOutOfRangeException(nameof(quadrant), $"Unknown or unsupported flag value {(int)quadrant}")
             };
         }

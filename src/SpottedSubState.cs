@@ -1,12 +1,17 @@
+using System;
+
 namespace Carbon.Presentation
 {
     /// <summary>
-    /// Sub-states only distinguish stealth detection; Normal covers units not using stealth.
+    /// How a spotted entity is drawn: whether its view shows, and whether its buffs show or are
+    /// hidden, as with a stealthed or revealed entity.
     /// </summary>
+    [Flags]
     public enum SpottedSubState
     {
-        Normal,
-        StealthModeDetected,
-        StealthModeUndetected
+        None = 0,
+        ShowView = 1,
+        ShowBuffs = 2,
+        HideBuffs = 4
     }
 }

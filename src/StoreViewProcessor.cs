@@ -12,7 +12,7 @@ namespace Carbon.Presentation
     /// Keeps each presentation inventory in step with the simulation's resource transactions, caps,
     /// minimums and handling mode.
     /// </summary>
-    public sealed class StoreViewProcessor : PresentationProcessor
+    public sealed class StoreViewProcessor : PresentationProcessorBase
     {
         private readonly EntityMap<Sim, Pres> mEntityMapper;
         private readonly IEventBroadcaster mEventBroadcaster;

@@ -1,4 +1,3 @@
-using Carbon.Bandboxes.Utilities;
 using Carbon.Core;
 using Carbon.Core.Entities;
 using Carbon.Core.Events;
@@ -12,7 +11,7 @@ namespace Carbon.Presentation
     /// Copies the simulation's suspended flag onto the matching presentation entity so visuals can
     /// react to it.
     /// </summary>
-    public sealed class SuspensionStateProcessor : PresentationProcessor
+    public sealed class SuspensionStateProcessor : PresentationProcessorBase
     {
         private readonly IEventBroadcaster                      mEventBroadcaster;
         private readonly EntityMap<Sim, Pres>                   mEntityMap;

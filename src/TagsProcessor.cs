@@ -9,7 +9,7 @@ using Carbon.Simulation;
 
 namespace Carbon.Presentation
 {
-    public sealed class TagsProcessor : PresentationProcessor
+    public sealed class TagsProcessor : PresentationProcessorBase
     {
         private EntityMap<Sim, Pres> mEntityMap;
         

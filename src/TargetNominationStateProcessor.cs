@@ -12,7 +12,7 @@ namespace Carbon.Presentation
     /// Mirrors target capacity, nominations and facing from the simulation onto presentation
     /// entities.
     /// </summary>
-    public sealed class TargetNominationStateProcessor : PresentationProcessor, IUse<EntityMap<Sim, Pres>>
+    public sealed class TargetNominationStateProcessor : PresentationProcessorBase, IUse<EntityMap<Sim, Pres>>
     {
         private EntityMap<Sim, Pres>                      mEntityMap;
         

@@ -5,7 +5,6 @@ using Carbon.Core.Events;
 using Carbon.Core.Services;
 using Carbon.Presentation.Data;
 using Carbon.Simulation;
-using Carbon.VisualFX;
 
 namespace Carbon.Presentation
 {
@@ -13,7 +12,7 @@ namespace Carbon.Presentation
     /// Gives commanders and teams the team's presentation Guid so team membership can be read on
     /// the presentation side.
     /// </summary>
-    public sealed class TeamStateProcessor : PresentationProcessor
+    public sealed class TeamStateProcessor : PresentationProcessorBase
     {
         private readonly EntityMap<Sim, Pres> mEntityMapper;
     

@@ -11,7 +11,7 @@ namespace Carbon.Presentation
     /// Connects to tech changes but, as written, only looks up the commander's presentation entity
     /// and changes nothing.
     /// </summary>
-    public sealed class TechTreeViewProcessor : PresentationProcessor
+    public sealed class TechTreeViewProcessor : PresentationProcessorBase
     {
         private readonly EntityMap<Sim, Pres> mEntityMapper;
         private IEventBroadcaster mEventBroadcaster;

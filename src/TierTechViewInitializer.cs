@@ -1,6 +1,5 @@
 using System.Runtime.CompilerServices;
 using Carbon.Core.Entities;
-using Carbon.ModuleTemplate.Tiers;
 using Carbon.Presentation.Data;
 using Carbon.Presentation.Tags;
 using Carbon.Simulation;

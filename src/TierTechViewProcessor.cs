@@ -11,7 +11,7 @@ namespace Carbon.Presentation
     /// Copies the cumulative tier unlock times from the simulation onto the commander's
     /// presentation entity.
     /// </summary>
-    public sealed class TierTechViewProcessor : PresentationProcessor
+    public sealed class TierTechViewProcessor : PresentationProcessorBase
     {
         private readonly EntityMap<Sim, Pres> mEntityMapper;
         private readonly IEventBroadcaster mEventBroadcaster;

@@ -3,7 +3,6 @@ using Carbon.Core.Entities;
 using Carbon.Core.Events;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
-using Carbon.Core.Profiling;
 
 
 namespace Carbon.Presentation.Events

@@ -2,7 +2,6 @@ using System.Runtime.CompilerServices;
 using Carbon.Core;
 using Carbon.Core.Entities;
 using Carbon.Core.Events;
-using Carbon.Core.Profiling;
 using Carbon.Presentation.Data;
 
 namespace Carbon.Presentation.Events

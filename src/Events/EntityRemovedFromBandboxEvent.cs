@@ -2,7 +2,6 @@ using Carbon.Core;
 using Carbon.Core.Entities;
 using Carbon.Core.Events;
 using System.Runtime.CompilerServices;
-using Carbon.Core.Profiling;
 
 
 namespace Carbon.Presentation.Events
