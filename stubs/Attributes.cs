@@ -69,16 +69,10 @@ namespace Carbon.Core
 
     public interface IAttributeDatabase { }
 
-    /// <summary>Holds loaded data objects and runs their post-load step as they are added.</summary>
+    /// <summary>Loads data objects: runs each one's post-load step as it is added.</summary>
     public sealed class AttributeDatabase : IAttributeDatabase
     {
-        public readonly List<Attributes.ObjectBase> Objects = new List<Attributes.ObjectBase>();
-
-        public void Add(Attributes.ObjectBase obj)
-        {
-            Objects.Add(obj);
-            (obj as Utility.IPostProcessed)?.OnLoad(this);
-        }
+        public void Add(Attributes.ObjectBase obj) => (obj as Utility.IPostProcessed)?.OnLoad(this);
     }
 
     public sealed class ValidationLogEntry
@@ -131,15 +125,12 @@ namespace Carbon.Core
         public string Path;
     }
 
-    public struct Colour
-    {
-        public float R, G, B, A;
-    }
+    public struct Colour { }
 
     [Flags]
     public enum DiplomacyState { None = 0, Self = 1, Ally = 2, Neutral = 4, Enemy = 8 }
 
-    public enum EntityCapability { None, Detector, Stealth, AntiAir }
+    public enum EntityCapability { None, Detector }
 
     public struct HotkeyConfigData
     {

@@ -73,7 +73,7 @@ namespace Carbon.Simulation
         public void SetExecutionTime(ExecutionTime executionTime) => ExecutionTime = executionTime;
     }
 
-    public enum EntityMode { View, Simulation }
+    public enum EntityMode { View }
 
     public sealed class ViewComponent
     {
@@ -171,7 +171,7 @@ namespace Carbon.Simulation
         public EntityLink<T> Entity = new EntityLink<T>();
     }
 
-    public enum EventCategory { Group1EventCategory, Group2EventCategory }
+    public enum EventCategory { Group2EventCategory }
 
     public sealed class EventsListenedFor
     {

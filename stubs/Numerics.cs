@@ -35,7 +35,6 @@ namespace Carbon.Core.Numerics.Q64
         public bool Equals(Real other) => mRaw == other.mRaw;
         public override bool Equals(object obj) => obj is Real other && Equals(other);
         public override int GetHashCode() => mRaw.GetHashCode();
-        public override string ToString() => ((double)this).ToString(System.Globalization.CultureInfo.InvariantCulture);
     }
 
     public static class Math
@@ -48,7 +47,6 @@ namespace Carbon.Core.Numerics.Q64
         public float X, Y, Z;
         public Vector3(float x, float y, float z) { X = x; Y = y; Z = z; }
         public Core.Math.Point2D XZ => new Core.Math.Point2D(X, Z);
-        public override string ToString() => $"({X}, {Y}, {Z})";
     }
 }
 
@@ -58,7 +56,7 @@ namespace Carbon.Core.Numerics
 
     public static class Easing<T>
     {
-        public enum EasingFunction { Linear, QuadIn, QuadOut }
+        public enum EasingFunction { Linear, QuadIn }
 
         public struct Parameters
         {
@@ -104,7 +102,6 @@ namespace Carbon.Core.Numerics
             float eased = segment.Function switch
             {
                 EasingFunction.QuadIn => progress * progress,
-                EasingFunction.QuadOut => progress * (2f - progress),
                 _ => progress,
             };
             easedValue = (T)(object)(segment.Start + (segment.End - segment.Start) * eased);
@@ -120,7 +117,7 @@ namespace Carbon.Core.Metrics
 
 namespace Carbon.Core.Grid
 {
-    public readonly record struct GridCellID(int X, int Y);
+    public struct GridCellID { }
 
     public sealed class InfluenceMapSharedData
     {

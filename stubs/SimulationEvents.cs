@@ -8,7 +8,7 @@ using Carbon.Simulation.Data;
 
 namespace Carbon.Simulation
 {
-    public enum EntityLifetimeStage { Invalid = -1, Preroll = 0, PreInit = 1, Init = 2, ConstructionCompleted = 3, Alive = 4, Dead = 5, All = 100 }
+    public enum EntityLifetimeStage { Invalid = -1, Preroll = 0, PreInit = 1, ConstructionCompleted = 2, Alive = 3, Dead = 4, All = 100 }
 
     public sealed class EntityLifetimeStageEvent<T> { public Pres.ID EntityId; public EntityLifetimeStage Stage; }
     public sealed class EntityInitializationCompleteEvent<T> { public Pres.ID EntityId; }
@@ -54,8 +54,8 @@ namespace Carbon.Simulation
 
     // Objectives
     public sealed class PayloadModeState { }
-    public sealed class UpdateGameModeStateEvent<T> { public T State; }
-    public sealed class DisableGameModeStateEvent<T> { public T State; }
+    public sealed class UpdateGameModeStateEvent<T> { }
+    public sealed class DisableGameModeStateEvent<T> { }
     public sealed class PayloadDestroyedEvent { public Pres.ID PayloadEntityId, ModeStateEntityId; }
     public sealed class PayloadDestinationReachedEvent { public Pres.ID PayloadEntityId, ModeStateEntityId; }
     public sealed class UpdateObjectiveEvent<T> { public Pres.ID ObjectiveId, ObjectiveOwnerId; }

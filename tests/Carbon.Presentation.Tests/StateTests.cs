@@ -134,6 +134,8 @@ namespace Carbon.Presentation.Tests
 
             host.SimToPresEvents.BroadcastEvent(new InventoryTierChangedEvent { EntityID = commander.ID, InventoryAttributes = supplies, TierStates = statuses, HighestSatisfiedTierIndex = 2 });
             Assert.Equal((tiers[2], null), (state.HighestSatisfiedTier, state.NextSatisfiableTier));
+            state.HighestTierIndex = tiers.Length;
+            Assert.Equal((null, null), (state.HighestSatisfiedTier, state.NextSatisfiableTier));
         }
 
         [Fact]
