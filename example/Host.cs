@@ -19,7 +19,7 @@ namespace Carbon.Presentation.Example
     /// </summary>
     public sealed class Host
     {
-        public const string kEntityModeBlock = "entity_mode", kHarvesterBlock = "harvester", kInventoryTiersBlock = "inventory_tiers", kTierTechBlock = "tier_tech";
+        public const string kEntityModeBlock = "entity_mode", kHarvesterBlock = "harvester", kHostBlock = "host", kInventoryTiersBlock = "inventory_tiers", kTierTechBlock = "tier_tech";
 
         public static readonly Guid LocalPlayer = new Guid("00000000-0000-0000-0000-000000000001");
 
@@ -60,6 +60,7 @@ namespace Carbon.Presentation.Example
                     EntityModeViewInitializer.Initializer(entity, attributes, blueprint);
                 },
                 [kHarvesterBlock] = HarvesterViewInitializer.Initializer,
+                [kHostBlock] = (entity, attributes, blueprint) => entity.RegisterComponent(HostViewComponent.Reserve((IHostAttributes)attributes)),
                 [kInventoryTiersBlock] = InventoryTiersStateCollectionInitializer.Initialize,
                 [kTierTechBlock] = TierTechViewInitializer.Initializer,
             };

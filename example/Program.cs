@@ -95,8 +95,7 @@ Send(new CargoTypeUpdatedEvent { HarvesterEntityId = harvester.ID, ResourceEntit
 Send(new HarvesterCurrentNodeUpdatedEvent { HarvesterEntityId = harvester.ID, NodeEntityId = node.ID, NodeStateType = 1, CurrentStateType = 3 });
 
 Console.WriteLine("== Hosts and occupants");
-var transport = host.Spawn(plainBlueprint, enemy);
-transport.BlueprintDescriptor.OccupantBoneByProfile[1] = 7;
+var transport = host.Spawn(Blueprint(6, "transport", (Host.kHostBlock, new HostAttributes { OccupantBoneByProfile = { [1] = 7 } })), enemy);
 transport.BlueprintDescriptor.Events[EventCategory.Group2EventCategory] = new EventsListenedFor { UnOccupiedEventType = EventTypeTable.GetEventTypeFromType(typeof(OccupantStateChangedEvent<Sim>)) };
 transport.RegisterComponent(new TeleportTriggerComponent());
 var weapons = scout.RegisterComponent(new WeaponListComponent());

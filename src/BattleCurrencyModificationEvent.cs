@@ -25,6 +25,7 @@ namespace Carbon.Presentation
         protected override void OnEventReleased()
         {
             Entity = default;
+            Percentage = default;
         }
     }
 }

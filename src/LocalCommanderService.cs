@@ -28,9 +28,8 @@ namespace Carbon.Presentation
         public Entity<Pres> GetLocalCommanderPresEntity()
         {
             var commanders = mCommandScheduler.SimEventBroadcaster.CommanderEntities;
-            // Takes the local commander to be the first entry in the scheduler's commander list;
-            // an empty list fails here.
-            var localCommander = commanders[0];
+            // The local commander is the one the local player owns; with none the lookup below fails.
+            var localCommander = commanders.Find(commander => commander.AssignedOwner == mCommandScheduler.LocalPlayerGuid);
 
             // Needs the entity map to be bound first; after Unbind the field is null.
             return mEntityMapper.GetPresentationEntity(localCommander);

@@ -165,7 +165,6 @@ namespace Carbon.Core.Collections
 
         protected abstract TKey GetKeyForItem(TItem item);
 
-        public int Count => mItems.Count;
         public TItem this[TKey key] => mByKey[key];
 
         public void Add(TItem item)

@@ -34,6 +34,12 @@ namespace Carbon.Simulation
 
     public interface IHostAttributes { }
 
+    /// <summary>The blueprint block of a host: the bone an occupant attaches to, by assignment profile.</summary>
+    public sealed class HostAttributes : EntityBlueprintElement, IHostAttributes
+    {
+        public readonly Dictionary<int, int> OccupantBoneByProfile = new Dictionary<int, int>();
+    }
+
     public abstract class HostComponentBase<TWorld, TComp> : PooledComponentBase<TWorld, TComp> where TComp : HostComponentBase<TWorld, TComp>, new()
     {
         public IHostAttributes Attributes { get; set; }
@@ -183,10 +189,10 @@ namespace Carbon.Simulation
         public enum UITypes { None, Objective, MissionItem, PossionObjective }
 
         public UITypes UIType;
-        public readonly Dictionary<int, int> OccupantBoneByProfile = new Dictionary<int, int>();
         public readonly Dictionary<EventCategory, EventsListenedFor> Events = new Dictionary<EventCategory, EventsListenedFor>();
 
-        public int GetOccupantAttachBoneSocketId(int assignmentProfile, HostViewComponent host) => OccupantBoneByProfile.TryGetValue(assignmentProfile, out int bone) ? bone : -1;
+        public int GetOccupantAttachBoneSocketId(int assignmentProfile, HostViewComponent host) =>
+            host?.Attributes is HostAttributes attributes && attributes.OccupantBoneByProfile.TryGetValue(assignmentProfile, out int bone) ? bone : -1;
         public EventsListenedFor GetEventsListenedFor(EventCategory category) => Events.TryGetValue(category, out var events) ? events : null;
     }
 }

@@ -39,7 +39,7 @@ namespace Carbon.Core.Entities
 
         public Pres.ID ID { get; }
         public Pres.ID Id => ID;
-        public Guid Guid { get; set; } = Guid.NewGuid();
+        public Guid Guid { get; } = Guid.NewGuid();
         public bool IsAlive { get; set; } = true;
         public bool IsConfigured { get; set; } = true;
         public Guid AssignedOwner { get; set; }

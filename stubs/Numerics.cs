@@ -19,10 +19,7 @@ namespace Carbon.Core.Numerics.Q64
 
         public static implicit operator Real(int value) => new Real((long)value << kFractionBits);
         public static explicit operator Real(double value) => new Real((long)System.Math.Round(value * (1L << kFractionBits)));
-        public static explicit operator double(Real value) => value.mRaw / (double)(1L << kFractionBits);
         public static Real operator +(Real a, Real b) => new Real(a.mRaw + b.mRaw);
-        public static bool operator ==(Real a, Real b) => a.mRaw == b.mRaw;
-        public static bool operator !=(Real a, Real b) => a.mRaw != b.mRaw;
 
         /// <summary>Rounds half away from zero to a whole number.</summary>
         internal Real RoundToWhole()

@@ -85,13 +85,13 @@ namespace Carbon.Presentation.Tests
         }
 
         [Fact]
-        public void LocalCommanderIsThePresentationTwinOfTheSchedulersFirstCommander()
+        public void LocalCommanderIsThePresentationTwinOfTheCommanderTheLocalPlayerOwns()
         {
             var host = new Host();
-            var first = host.SpawnCommander(World.Blueprint(), Guid.NewGuid());
-            host.SpawnCommander(World.Blueprint(), Host.LocalPlayer);
+            host.SpawnCommander(World.Blueprint(), Guid.NewGuid());
+            var local = host.SpawnCommander(World.Blueprint(), Host.LocalPlayer);
 
-            Assert.Same(first, host.LocalCommander.GetLocalCommanderPresEntity());
+            Assert.Same(local, host.LocalCommander.GetLocalCommanderPresEntity());
         }
 
         private sealed class CountAttributes : StatAttributesBase { }

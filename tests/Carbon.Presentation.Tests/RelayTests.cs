@@ -50,9 +50,8 @@ namespace Carbon.Presentation.Tests
         public void BoardingParentsTheOccupantOnTheNamedBoneAndLeavingReleasesItWithUnoccupiedEvents()
         {
             var host = World.Start();
-            var transport = host.Spawn(World.Blueprint(), Enemy);
+            var transport = host.Spawn(World.Blueprint((Host.kHostBlock, new HostAttributes { OccupantBoneByProfile = { [2] = 7 } })), Enemy);
             var occupant = host.Spawn(World.Blueprint(), Enemy);
-            transport.BlueprintDescriptor.OccupantBoneByProfile[2] = 7;
             var unoccupied = EventTypeTable.GetEventTypeFromType(typeof(HostComponentAttachedEvent));
             transport.BlueprintDescriptor.Events[EventCategory.Group2EventCategory] = new EventsListenedFor { UnOccupiedEventType = unoccupied };
             occupant.BlueprintDescriptor.Events[EventCategory.Group2EventCategory] = new EventsListenedFor();
@@ -91,11 +90,7 @@ namespace Carbon.Presentation.Tests
 
             Assert.Equal(new[] { Call(nameof(EventFactoryPres.CreateHostComponentAttachedEvent), transport) }, Calls(events));
             Assert.False(transport.Has<ParentComponent>());
-            var attributes = new HostAttributes();
-            Assert.Same(attributes, HostViewComponent.Reserve(attributes).Attributes);
         }
-
-        private sealed class HostAttributes : IHostAttributes { }
 
         [Fact]
         public void MissionProgressRaisesChildrenBeforeParentsAndRecursesIntoMissionItemsWithOwnerFallback()
@@ -138,8 +133,8 @@ namespace Carbon.Presentation.Tests
         {
             var host = World.Start();
             var events = World.FactoryEvents(host);
-            var local = host.SpawnCommander(World.Blueprint(), Host.LocalPlayer);
             var other = host.SpawnCommander(World.Blueprint(), Enemy);
+            var local = host.SpawnCommander(World.Blueprint(), Host.LocalPlayer);
             var objective = host.Spawn(World.Blueprint(), Host.LocalPlayer);
             Entity<Sim> TalkingHead(Entity<Pres> commander)
             {
