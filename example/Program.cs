@@ -60,6 +60,7 @@ commander.GetComponent<FogOfWarComponent>().MemoryRegistry.Members.Add(harvester
 SendPres(new SpotStateEvent { EntityId = scout.ID, SpotState = SpotState.Spotted });
 Console.WriteLine($"  {scout}: transform visible {scout.Transform.IsVisible}, execution {scout.GetComponent<ExecutionTimeComponent>().ExecutionTime}");
 SendPres(new SpotStateEvent { EntityId = commander.ID, SpotState = SpotState.Spotted });
+SendPres(new SpotStateEvent { EntityId = harvester.ID, SpotState = SpotState.Spotted });
 host.Frame(0.1f);
 Console.WriteLine($"  {harvester} (remembered by the commander): view enabled {harvester.IsComponentEnabled<FogOfWarViewComponent>()}, sub-state {harvester.GetComponent<FogOfWarViewComponent>().CurrentSubState}");
 SendPres(new SpotStateEvent { EntityId = scout.ID, SpotState = SpotState.Unspotted });
@@ -67,6 +68,8 @@ Console.WriteLine($"  {scout}: transform visible {scout.Transform.IsVisible}, ex
 SendPres(ToggleSpectatorModeEvent.GetEvent(true));
 Console.WriteLine($"  spectator: {scout} view enabled {scout.IsComponentEnabled<FogOfWarViewComponent>()}");
 SendPres(ToggleSpectatorModeEvent.GetEvent(false));
+host.Frame(0.1f);
+Console.WriteLine($"  fog of war again: {scout} view enabled {scout.IsComponentEnabled<FogOfWarViewComponent>()}, {harvester} view enabled {harvester.IsComponentEnabled<FogOfWarViewComponent>()}");
 Console.WriteLine($"  camera memory colours: {string.Join(", ", host.Camera.MemoryColors.Select(c => $"{c.Key}={c.Value}"))}");
 
 Console.WriteLine("== Buffs");

@@ -124,8 +124,8 @@ namespace Carbon.Presentation
                     break;
             }
 
-            // The commander is passed through as the spot state reference for each entity in the
-            // registry.
+            // The registry hands the commander along with each entity; each entity is shown or
+            // hidden by its own spot state.
             commanderSpottedEntities.ForEach(mShowOrHideEntityDelegate, commander);
         }
 
@@ -152,6 +152,10 @@ namespace Carbon.Presentation
                 // Assumes both the old and the new commander exist; a null here would throw on Id.
                 CommanderEntityPossessionEvent possessionEvent = CommanderEntityPossessionEvent.GetEvent(mCommandScheduler.LocalPlayerGuid, oldCommander.Id, mCommandScheduler.LocalPlayerCommanderEntity.Id);
                 mPresentationEventSystem.BroadcastEvent(possessionEvent);
+
+                // Views enabled for spectating are disabled again; the next pass re-enables those
+                // in sight.
+                mEntityMapper.ForEach(mDisableSpectatorModeForEntityDelegate);
             }
         }
 
@@ -202,11 +206,11 @@ namespace Carbon.Presentation
                 return;
             }
 
-            // Outside spectator mode the memorable flag is not recorded; the entity's view
-            // component is disabled instead.
-            if (mSpectatorMode == false)
+            // In spectator mode the memorable flag is not recorded; the entity's view component
+            // stays enabled instead, as every view does for a spectator.
+            if (mSpectatorMode == true)
             {
-                entityToSet.DisableComponent<FogOfWarViewComponent>();
+                entityToSet.EnableComponent<FogOfWarViewComponent>();
                 return;
             }
 
@@ -319,12 +323,11 @@ namespace Carbon.Presentation
 
             Debugger.AssertNotNull(fowViewComponent, $"{nameof(fowViewComponent)} is null.");
 
-            // The spot state comes from the commander's view component, not from the entity
-            // itself; this is why the commander is passed in.
-            SpotState commanderSpotState = commanderForSpotStateReference.GetComponent<FogOfWarComponent>().Graphics.SpotState;
-            fowViewComponent.SetSpotState(commanderSpotState); // This allows us to save the state used to determine if this view is visible.
+            // The spot state is the entity's own, as its last SpotStateEvent set it.
+            SpotState spotState = fowViewComponent.SpotState;
+            fowViewComponent.SetSpotState(spotState); // This allows us to save the state used to determine if this view is visible.
 
-            SpottedSubState newSubState = DetermineSubState(commanderSpotState, fowViewComponent.EntityIsInStealthMode);
+            SpottedSubState newSubState = DetermineSubState(spotState, fowViewComponent.EntityIsInStealthMode);
 
             // Events and execution time changes fire only on a real substate change, not on every
             // frame.
@@ -341,32 +344,31 @@ namespace Carbon.Presentation
                     presEntity.EnableComponent<FogOfWarViewComponent>();
                 }
 
-                // From and To spot states are both the commander's current state, so listeners
-                // should rely on the substates for the transition.
-                mPresentationEventSystem.BroadcastEvent(ViewVisibilityUpdatedEvent.GetEvent(presEntity, commanderSpotState, commanderSpotState, fowViewComponent.CurrentSubState, newSubState));
+                // From and To spot states are both the entity's current state, so listeners should
+                // rely on the substates for the transition.
+                mPresentationEventSystem.BroadcastEvent(ViewVisibilityUpdatedEvent.GetEvent(presEntity, spotState, spotState, fowViewComponent.CurrentSubState, newSubState));
                 fowViewComponent.CurrentSubState = newSubState;
 
                 ExecutionTimeComponent execComp = presEntity.GetComponent<ExecutionTimeComponent>();
 
                 if (execComp != null)
                 {
-                    // Only the exact None and ShowView values change execution time; combined
-                    // flags such as ShowView with HideBuffs leave it as it is.
+                    // None disables execution time; any substate with ShowView, whatever its buff
+                    // flags, sets it back to full power.
                     if (newSubState == SpottedSubState.None)
                     {
                         execComp.SetExecutionTime(ExecutionTime.Disabled);
                     }
-                    else if (newSubState == SpottedSubState.ShowView)
+                    else if (enableFowViewComponent == true)
                     {
                         execComp.SetExecutionTime(ExecutionTime.FullPower);
                     }
                 }
 
-                // A bare ShowView or None raises ShowViewEvent; any combined substate raises
-                // HideViewEvent instead.
-                if (newSubState == SpottedSubState.None || newSubState == SpottedSubState.ShowView)
+                // A substate with ShowView raises ShowViewEvent; None raises HideViewEvent.
+                if (enableFowViewComponent == true)
                 {
-                    mPresentationEventSystem.BroadcastEvent(ShowViewEvent.GetEvent(presEntity, commanderSpotState, newSubState));
+                    mPresentationEventSystem.BroadcastEvent(ShowViewEvent.GetEvent(presEntity, spotState, newSubState));
                 }
                 else
                 {
@@ -481,6 +483,14 @@ namespace Carbon.Presentation
             }
 
             entity.DisableComponent<FogOfWarViewComponent>();
+
+            // The stored substate no longer matches the disabled view, so it is cleared.
+            FogOfWarViewComponent fowViewComponent = entity.GetComponent<FogOfWarViewComponent>();
+
+            if (fowViewComponent != null)
+            {
+                fowViewComponent.CurrentSubState = SpottedSubState.None;
+            }
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -21,6 +21,13 @@ namespace Carbon.Presentation
         protected PoolManager        mComponentPools;
 
         [MethodImpl(MethodImplOptions.NoInlining)]
+        protected PresentationProcessor()
+        {
+            // Each subclass reports its own class name, as with PresentationProcessorBase.
+            Name = GetType().Name;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
         void IUse<EntitySystem<Pres>>.Bind(EntitySystem<Pres> service)
         {
             mEntitySystem = service;

@@ -98,9 +98,9 @@ namespace Carbon.Presentation
                 return;
 
             ref var inventory = ref target.Get<InventoryComponent>();
-            // Uses the same fraction-to-capacity rounding as the active cap handler and writes
-            // into the same slot.
-            inventory.SimulationInventory[ev.ResourceBlueprint.Id] = (int)Math.Round(ev.Fraction * inventory.SimulationInventory.GetCapacity(ev.ResourceBlueprint));
+            // Uses the same fraction-to-capacity rounding as the active cap handler, but sets the
+            // resource's minimum and leaves its amount.
+            inventory.SimulationInventory.SetMinimum(ev.ResourceBlueprint, (int)Math.Round(ev.Fraction * inventory.SimulationInventory.GetCapacity(ev.ResourceBlueprint)));
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -147,9 +147,9 @@ namespace Carbon.Presentation
             // transactions.
             inventory.SimulationInventory[ev.ResourceBlueprint.Id] = ev.ResourceValue;
 
-            // The currency event is sent only when the changed object's mapping is removed here,
-            // so it fires at most once for each mapped Guid.
-            if (mEntityMapper.TryRemoveSimulationEntity(ev.ChangedObjectGuid, out var notifyingEntity))
+            // The currency event is sent for each value set while the changed object is mapped; the
+            // mapping is only looked up, so later events for that entity still find it.
+            if (mEntityMapper.TryGetPresentationEntity(mEntityMapper.Simulation.EntityDatabase.GetEntityByGuid(ev.ChangedObjectGuid).Entity, out var notifyingEntity))
             {
                 mEventBroadcaster.BroadcastEvent(BattleCurrencyModificationEvent.GetEvent(notifyingEntity, ev.Percentage));
             }

@@ -137,11 +137,12 @@ namespace Carbon.Simulation
 
     public enum TransactionHandlingMode { Normal, Blocked }
 
-    /// <summary>Amounts per resource id, with the capacities the host gives and the registered fractions.</summary>
+    /// <summary>Amounts per resource id, with the capacities the host gives, the minimums and the registered fractions.</summary>
     public sealed class SimulationInventory
     {
         private readonly Dictionary<int, int> mAmounts = new Dictionary<int, int>();
         public readonly Dictionary<int, int> Capacities = new Dictionary<int, int>();
+        public readonly Dictionary<int, int> Minimums = new Dictionary<int, int>();
         public readonly Dictionary<int, (float Registered, float Runtime)> Registered = new Dictionary<int, (float, float)>();
 
         public int this[int resourceId]
@@ -151,6 +152,7 @@ namespace Carbon.Simulation
         }
 
         public int GetCapacity(EntityBlueprint resource) => Capacities.TryGetValue(resource.Id, out int capacity) ? capacity : 0;
+        public void SetMinimum(EntityBlueprint resource, int amount) => Minimums[resource.Id] = amount;
         public void Register(EntityBlueprint resource, float registeredFraction, float runtimeFraction) => Registered[resource.Id] = (registeredFraction, runtimeFraction);
     }
 

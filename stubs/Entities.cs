@@ -169,18 +169,6 @@ namespace Carbon.Core.Entities
             return presEntity != null;
         }
 
-        public bool TryRemoveSimulationEntity(Guid simGuid, out Entity<TPres> presEntity)
-        {
-            foreach (var pair in mById)
-            {
-                if (pair.Value.Sim.Guid != simGuid) continue;
-                presEntity = pair.Value.Pres;
-                return mById.Remove(pair.Key);
-            }
-            presEntity = null;
-            return false;
-        }
-
         public void ForEach(Action<Entity<TPres>> action)
         {
             foreach (var pair in new List<(Entity<TSim>, Entity<TPres> Pres)>(mById.Values))

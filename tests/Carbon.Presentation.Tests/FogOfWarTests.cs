@@ -22,7 +22,7 @@ namespace Carbon.Presentation.Tests
         }
 
         [Fact]
-        public void CommanderMemoryShowsForeignEntitiesOnChangeOnlyAndNeverFogsOwnOnes()
+        public void CommanderMemoryShowsForeignEntitiesByTheirOwnSpotStateOnChangeOnlyAndNeverFogsOwnOnes()
         {
             var host = World.Start();
             var commander = host.SpawnCommander(World.Blueprint(), Host.LocalPlayer);
@@ -35,22 +35,24 @@ namespace Carbon.Presentation.Tests
             var shown = new List<(Entity<Pres>, SpottedSubState)>();
             host.PresEvents.RegisterReceiver<HideViewEvent>(ev => hidden.Add(ev.EntityToHide));
             host.PresEvents.RegisterReceiver<ShowViewEvent>(ev => shown.Add((ev.EntityToShow, ev.CurrentSubState)));
-            Spot(host, commander, SpotState.Spotted);
+            Spot(host, enemy, SpotState.Revealed);
+            Assert.Equal(ExecutionTime.Disabled, enemy.GetComponent<ExecutionTimeComponent>().ExecutionTime);
             var updates = RecordUpdates(host);
 
             host.Frame(0.1f);
             host.Frame(0.1f);
 
-            Assert.Equal(new[] { (enemy, SpottedSubState.ShowView | SpottedSubState.ShowBuffs) }, updates);
-            Assert.Equal(new[] { enemy }, hidden);
-            Assert.Empty(shown);
+            var revealed = SpottedSubState.ShowView | SpottedSubState.HideBuffs;
+            Assert.Equal(new[] { (enemy, revealed) }, updates);
+            Assert.Equal(new[] { (enemy, revealed) }, shown);
+            Assert.Empty(hidden);
             Assert.True(enemy.IsComponentEnabled<FogOfWarViewComponent>());
-            Assert.Equal(SpotState.Spotted, enemy.GetComponent<FogOfWarViewComponent>().SpotState);
+            Assert.Equal(ExecutionTime.FullPower, enemy.GetComponent<ExecutionTimeComponent>().ExecutionTime);
             Assert.False(own.IsComponentEnabled<FogOfWarViewComponent>());
 
-            Spot(host, commander, SpotState.Unspotted);
+            enemy.GetComponent<FogOfWarViewComponent>().SetSpotState(SpotState.Unspotted);
             host.Frame(0.1f);
-            Assert.Equal((enemy, SpottedSubState.None), shown.Single());
+            Assert.Equal(new[] { enemy }, hidden);
             Assert.Equal(ExecutionTime.Disabled, enemy.GetComponent<ExecutionTimeComponent>().ExecutionTime);
         }
 
@@ -64,13 +66,13 @@ namespace Carbon.Presentation.Tests
             stealthed.GetComponent<FogOfWarViewComponent>().SetInStealthMode(true);
             unconfigured.IsConfigured = false;
             commander.GetComponent<FogOfWarComponent>().MemoryRegistry.Members.AddRange(new[] { stealthed, unconfigured });
-            Spot(host, commander, SpotState.Spotted);
+            Spot(host, stealthed, SpotState.Spotted);
+            Spot(host, unconfigured, SpotState.Spotted);
             var updates = RecordUpdates(host);
 
             host.Frame(0.1f);
 
             Assert.Equal(new[] { (stealthed, SpottedSubState.ShowView | SpottedSubState.HideBuffs) }, updates);
-            Assert.Equal(SpotState.Unspotted, unconfigured.GetComponent<FogOfWarViewComponent>().SpotState);
         }
 
         [Fact]
@@ -91,7 +93,7 @@ namespace Carbon.Presentation.Tests
         }
 
         [Fact]
-        public void SpectatorModeFromGameAttributesEnablesEveryViewOnceAndRecordsMemorable()
+        public void SpectatorModeFromGameAttributesEnablesEveryViewOnceAndMemorableIsRecordedOnlyOutsideIt()
         {
             var host = World.Start(spectator: true);
             host.SpawnCommander(World.Blueprint(), Host.LocalPlayer);
@@ -106,22 +108,28 @@ namespace Carbon.Presentation.Tests
             Assert.False(unit.IsComponentEnabled<FogOfWarViewComponent>());
 
             host.PresEvents.BroadcastEvent(new EntityIsMemorableEvent { EntityId = unit.ID, Memorable = true });
-            Assert.True(unit.GetComponent<FogOfWarViewComponent>().EntityIsMemorable);
+            Assert.False(unit.GetComponent<FogOfWarViewComponent>().EntityIsMemorable);
+            Assert.True(unit.IsComponentEnabled<FogOfWarViewComponent>());
 
             host.PresEvents.BroadcastEvent(ToggleSpectatorModeEvent.GetEvent(false));
-            unit.EnableComponent<FogOfWarViewComponent>();
-            host.PresEvents.BroadcastEvent(new EntityIsMemorableEvent { EntityId = unit.ID, Memorable = false });
+            host.PresEvents.BroadcastEvent(new EntityIsMemorableEvent { EntityId = unit.ID, Memorable = true });
             Assert.True(unit.GetComponent<FogOfWarViewComponent>().EntityIsMemorable);
             Assert.False(unit.IsComponentEnabled<FogOfWarViewComponent>());
         }
 
         [Fact]
-        public void LeavingSpectatorModeObtainsACommanderAndItsPossessionResetsTheCamera()
+        public void LeavingSpectatorModeFogsViewsAgainObtainsACommanderAndItsPossessionResetsTheCamera()
         {
             var host = World.Start();
             var oldCommander = host.SpawnCommander(World.Blueprint(), Host.LocalPlayer);
             var newCommander = host.SpawnCommander(World.Blueprint(), Host.LocalPlayer);
+            var inSight = host.Spawn(World.Blueprint(), Guid.NewGuid());
+            var unseen = host.Spawn(World.Blueprint(), Guid.NewGuid());
+            oldCommander.GetComponent<FogOfWarComponent>().MemoryRegistry.Members.AddRange(new[] { inSight, unseen });
+            newCommander.GetComponent<FogOfWarComponent>().MemoryRegistry.Members.AddRange(new[] { inSight, unseen });
             Spot(host, oldCommander, SpotState.Spotted);
+            Spot(host, inSight, SpotState.Spotted);
+            host.Frame(0.1f);
             var possessions = new List<(Guid, Pres.ID, Pres.ID)>();
             host.PresEvents.RegisterReceiver<CommanderEntityPossessionEvent>(ev => possessions.Add((ev.Owner, ev.OldCommander, ev.NewCommander)));
 
@@ -135,6 +143,10 @@ namespace Carbon.Presentation.Tests
             Assert.Equal(FogOfWarCamera.MemoryColor.Default, host.Camera.MemoryColors[SpotState.Unspotted]);
             Assert.Equal(FogOfWarCamera.MemoryColor.Changed, host.Camera.MemoryColors[SpotState.Spotted]);
             Assert.True(host.Camera.ConfiguredAsPlayer);
+            Assert.False(inSight.IsComponentEnabled<FogOfWarViewComponent>() || unseen.IsComponentEnabled<FogOfWarViewComponent>());
+            host.Frame(0.1f);
+            Assert.True(inSight.IsComponentEnabled<FogOfWarViewComponent>());
+            Assert.False(unseen.IsComponentEnabled<FogOfWarViewComponent>());
 
             host.Camera.MemoryColors.Clear();
             host.PresEvents.BroadcastEvent(CommanderEntityPossessionEvent.GetEvent(Guid.NewGuid(), oldCommander.ID, newCommander.ID));

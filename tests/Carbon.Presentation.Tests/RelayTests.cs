@@ -170,7 +170,7 @@ namespace Carbon.Presentation.Tests
         }
 
         [Fact]
-        public void StoreEventsKeepTheMappedInventoryInStepAndRaiseTheCurrencyEventOnce()
+        public void StoreEventsKeepTheMappedInventoryInStepAndRaiseTheCurrencyEventForEachValueSet()
         {
             var host = World.Start();
             var store = host.Spawn(World.Blueprint(), Host.LocalPlayer);
@@ -191,7 +191,7 @@ namespace Carbon.Presentation.Tests
             host.SimToPresEvents.BroadcastEvent(new InventoryActiveCapChangedEvent { EntityGuid = guid, ResourceBlueprint = gold, Fraction = 0.25f });
             Assert.Equal(2, inventory[gold.Id]);
             host.SimToPresEvents.BroadcastEvent(new InventoryMinimumAmountChangedEvent { EntityGuid = guid, ResourceBlueprint = gold, Fraction = 0.75f });
-            Assert.Equal(8, inventory[gold.Id]);
+            Assert.Equal((2, 8), (inventory[gold.Id], inventory.Minimums[gold.Id]));
             host.SimToPresEvents.BroadcastEvent(new InventoryTransactionHandlingModeChangedEvent { EntityGuid = guid, HandlingMode = TransactionHandlingMode.Blocked });
             Assert.Equal(TransactionHandlingMode.Blocked, store.Get<InventoryComponent>().HandlingMode);
 
@@ -201,7 +201,7 @@ namespace Carbon.Presentation.Tests
             for (int i = 0; i < 2; i++)
                 host.SimToPresEvents.BroadcastEvent(new SetInventoryValueEvent { InventoryOwnerGuid = guid, ChangedObjectGuid = notifierGuid, ResourceBlueprint = gold, ResourceValue = 6, Percentage = 0.6f });
             Assert.Equal(6, inventory[gold.Id]);
-            Assert.Equal(new[] { (notifier, 0.6f) }, currency);
+            Assert.Equal(new[] { (notifier, 0.6f), (notifier, 0.6f) }, currency);
         }
 
         [Fact]
